@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using BepInEx;
-using LitJson2;
+using LitJson;
 using UnityEngine;
 
 namespace TordaVio

@@ -81,7 +81,7 @@ namespace TordaVio
             {
                 if (Harmony != null)
                 {
-                    Harmony.UnpatchSelf();
+                    Harmony.UnpatchAll(Harmony.Id);
                     Harmony = null;
                 }
 
