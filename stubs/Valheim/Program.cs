@@ -57,6 +57,7 @@ public static class Program
         new GameObject("Main Camera").AddComponent<Camera>();
         new GameObject("Hud").AddComponent<TextViewer>();
         Frames(10);
+        Debug.Log($"ObjectDB holds {db.m_items.Count} items and {db.m_StatusEffects.Count} status effects");
     }
 
     private static GameObject Prefab(string name, params Type[] components)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using HarmonyLib;
 using LitJson;
 using TordaVio;
@@ -35,6 +36,12 @@ namespace Plugin.Tests
             Console.SetOut(Output);
             Program.Boot(root, "English");
             BootLog = Output.ToString();
+        }
+
+        /// <summary>Boots the game before any test runs, whichever test comes first.</summary>
+        [ModuleInitializer]
+        internal static void Boot()
+        {
         }
 
         /// <summary>Runs typed commands and gives what the game printed meanwhile.</summary>
