@@ -72,12 +72,12 @@ public class FejdStartup : MonoBehaviour
 
 public class MessageHud
 {
-    public enum MessageType { TopLeft = 1, Center = 2 }
+    public enum MessageType { Center = 2 }
 }
 
 public class TextViewer : MonoBehaviour
 {
-    public enum Style { Rune, Intro, Raven }
+    public enum Style { Rune }
 
     public static TextViewer instance;
 
