@@ -132,7 +132,7 @@ public static class Program
 
     // What the camera looks at within 10 m, searched from the object hit up through its parents,
     // or down through its children.
-    private static T Aimed<T>(bool inChildren = false) where T : class
+    public static T Aimed<T>(bool inChildren = false) where T : class
     {
         Transform camera = Camera.main.transform;
         if (!Physics.Raycast(new Ray(camera.position, camera.forward), out RaycastHit hit, 10f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))

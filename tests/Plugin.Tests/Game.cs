@@ -59,14 +59,7 @@ namespace Plugin.Tests
         {
             new GameObject("Player").AddComponent<Player>();
             Run("build");
-            return Aimed();
-        }
-
-        public static BoonStone Aimed()
-        {
-            Transform camera = Camera.main.transform;
-            Physics.Raycast(new Ray(camera.position, camera.forward), out RaycastHit hit, 10f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore);
-            return hit.transform?.GetComponent<BoonStone>();
+            return Program.Aimed<BoonStone>();
         }
 
         public static int Hash(string trophy) => BoonDefinition.BuildStatusEffectName(trophy).GetStableHashCode();

@@ -77,7 +77,7 @@ namespace Plugin.Tests
             Assert.Contains("[Center] Another boon is already active", Game.Run("use"));
             Assert.False(HasBoon("TrophyDeer"));
 
-            BoonStone second = Game.Aimed();
+            BoonStone second = Program.Aimed<BoonStone>();
             second.m_conversion.Remove(Conversion(second, "TrophyDeer"));
             Assert.Contains("[Center] This trophy holds no boon", Game.Run("use"));
         }

@@ -61,7 +61,7 @@ namespace UnityEngine
             foreach (Component component in original.m_components.Skip(1))
                 map[component] = copy.Attach((Component)Activator.CreateInstance(component.GetType(), true));
 
-            foreach (Transform child in original.transform.m_children.ToList())
+            foreach (Transform child in original.transform.m_children)
                 CopyTree(child.gameObject, copy.transform, map);
 
             return copy;
