@@ -48,7 +48,7 @@ namespace Plugin.Tests
             Assert.Contains("Hover: Boon Stone\nBoon Stone\n[1-8] Attach", Game.Run("hover"));
 
             string boon = Game.Run("attach TrophyBoar", "hover");
-            Assert.Contains("Boon Stone\n$tag_boontrophyboar\n$tag_boontrophyboar_desc\nHealth regen multiplier: +8%", boon);
+            Assert.Contains("Boon Stone\nBoar Boon\nThe boon of the Boar trophy.\nHealth regen multiplier: +8%", boon);
             Assert.Contains("[E] Receive the boon\n[Shift+E] Take\n[Alt+E] Read the rune\n[- / +] Scale trophy", boon);
 
             stone.m_conversion.Remove(Conversion(stone, "TrophyBoar"));
@@ -60,10 +60,10 @@ namespace Plugin.Tests
         {
             Game.BuildStone();
 
-            Assert.Contains("[Center] You received the boon: $tag_boontrophyboar", Game.Run("attach TrophyBoar", "use"));
+            Assert.Contains("[Center] You received the boon: Boar Boon", Game.Run("attach TrophyBoar", "use"));
             Assert.True(HasBoon("TrophyBoar"));
             Assert.Contains("[Center] This boon is already yours", Game.Run("use"));
-            Assert.Contains("$tag_boontrophyboar (SE_BoonTrophyBoar, 1800 s left)", Game.Run("status"));
+            Assert.Contains("Boar Boon (SE_BoonTrophyBoar, 1800 s left)", Game.Run("status"));
         }
 
         [Fact]
@@ -100,9 +100,13 @@ namespace Plugin.Tests
         {
             Game.BuildStone();
 
-            Assert.Contains("[Rune] $rune_boontrophyboar_topic\n$rune_boontrophyboar_text", Game.Run("attach TrophyBoar", "use alt"));
-            Assert.Equal("$rune_boontrophyboar_text", Player.m_localPlayer.m_knownTexts["$rune_boontrophyboar_label"]);
+            Assert.Contains("[Rune] Boar Rune\nThe boon stone holds the Boar trophy and grants its boon.", Game.Run("attach TrophyBoar", "use alt"));
+            Assert.Equal("The boon stone holds the Boar trophy and grants its boon.", Player.m_localPlayer.m_knownTexts["Boar Rune"]);
             Assert.False(HasBoon("TrophyBoar"));
+
+            foreach (BoonDefinition definition in BoonRegistry.Definitions)
+                foreach (string key in new[] { definition.LocalizationKey, definition.DescriptionKey, definition.RuneTopicKey, definition.RuneLabelKey, definition.RuneTextKey })
+                    Assert.NotEqual(key, Localization.instance.Localize(key));
         }
 
         [Fact]
@@ -116,7 +120,7 @@ namespace Plugin.Tests
             string rune = Game.Run("use alt");
 
             Assert.Contains("[Rune] Boon Stone\nMount a creature trophy on the boon stone", rune);
-            Assert.StartsWith("Mount a creature trophy", Player.m_localPlayer.m_knownTexts["$rune_boontrophyboar_label"]);
+            Assert.StartsWith("Mount a creature trophy", Player.m_localPlayer.m_knownTexts["Boar Rune"]);
         }
 
         [Fact]
