@@ -99,13 +99,20 @@ namespace TordaVio
             {
                 string slovnikName = Path.GetFileNameWithoutExtension(jsonFilePath);
                 string data = File.ReadAllText(jsonFilePath);
-                JsonData loadedJson = JsonMapper.ToObject(data);
                 Dictionary<string, string> slovnik = new Dictionary<string, string>();
                 // Every value is stored through ToString, so nested objects or numbers end up as
-                // their string form.
-                foreach (string key in loadedJson.Keys)
+                // their string form. A file that is not a JSON object is skipped as failed.
+                try
                 {
-                    slovnik[key] = loadedJson[key].ToString();
+                    JsonData loadedJson = JsonMapper.ToObject(data);
+                    foreach (string key in loadedJson.Keys)
+                    {
+                        slovnik[key] = loadedJson[key].ToString();
+                    }
+                }
+                catch (Exception)
+                {
+                    slovnik = null;
                 }
                 
                 if (slovnik != null)

@@ -14,7 +14,8 @@ namespace Plugin.Tests
 {
     /// <summary>
     /// One game for the whole test run, booted as Program boots it from a game folder that holds
-    /// the plug-in, its English words and a German file: the plug-in loads once per process.
+    /// the plug-in, its English words, a German file and a broken file: the plug-in loads once per
+    /// process.
     /// </summary>
     public static class Game
     {
@@ -32,6 +33,7 @@ namespace Plugin.Tests
             ConfigFolder = Directory.CreateDirectory(Path.Combine(root, "BepInEx", "config", "TordaVio-translation")).FullName;
             File.Copy(Path.Combine(AppContext.BaseDirectory, "English.json"), Path.Combine(ConfigFolder, "English.json"));
             File.WriteAllText(Path.Combine(ConfigFolder, "German.json"), "{ \"piece_boonstone_bal\": \"Segensstein\" }");
+            File.WriteAllText(Path.Combine(ConfigFolder, "Broken.json"), "{ \"piece_boonstone_bal\": ");
 
             Console.SetOut(Output);
             Program.Boot(root, "English");

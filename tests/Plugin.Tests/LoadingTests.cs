@@ -18,6 +18,7 @@ namespace Plugin.Tests
         public void LoaderLoadsThePluginWithItsPrefabAndPatches()
         {
             Assert.Contains("[TordaVio] Awake completed", Game.BootLog);
+            Assert.Contains("Loading FAILED file: " + Path.Combine(Game.ConfigFolder, "Broken.json"), Game.BootLog);
             Assert.IsType<Launch>(Chainloader.PluginInfos[Launch.PluginGUID]);
             Assert.Equal("BoonStone_bal", Launch.BoonStonePrefab.name);
             Assert.Equal("BoonStone_bal".GetStableHashCode(), Launch.BoonStonePrefabHash);
