@@ -523,13 +523,14 @@ namespace TordaVio
             m_visualActive = active;
 
             // The attach effects are staggered, and the glow starts with step 3. Any pending steps
-            // are cancelled first, so a quick detach and reattach cannot fire a step twice.
+            // are cancelled first, so a quick detach cannot light the empty stand later and a
+            // reattach cannot fire a step twice.
+            CancelInvoke(nameof(DelayedAttachEffectsStep1));
+            CancelInvoke(nameof(DelayedAttachEffectsStep2));
+            CancelInvoke(nameof(DelayedAttachEffectsStep3));
+
             if (triggerEffect && active)
             {
-                CancelInvoke(nameof(DelayedAttachEffectsStep1));
-                CancelInvoke(nameof(DelayedAttachEffectsStep2));
-                CancelInvoke(nameof(DelayedAttachEffectsStep3));
-
                 Invoke(nameof(DelayedAttachEffectsStep1), 0.20f);
                 Invoke(nameof(DelayedAttachEffectsStep2), 0.60f);
                 Invoke(nameof(DelayedAttachEffectsStep3), 1.00f);
