@@ -101,8 +101,7 @@ namespace TordaVio
         /// </summary>
         static BoonRegistry()
         {
-            const string foxName = "TrophyFox_bal";
-            Add(B(foxName, new BoonTuning
+            Add(Boon("TrophyFox_bal", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.08f,
                 RunStaminaDrainModifier = -0.06f,
@@ -111,8 +110,7 @@ namespace TordaVio
                 StealthModifier = 0.06f
             }));
 
-            const string habrokName = "TrophyHabrok_bal";
-            Add(B(habrokName, new BoonTuning
+            Add(Boon("TrophyHabrok_bal", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.06f,
                 EitrRegenMultiplier = 1.08f,
@@ -121,8 +119,7 @@ namespace TordaVio
                 WindMovementModifier = 0.06f
             }));
 
-            const string birbName = "TrophyHabrokBirb_bal";
-            Add(B(birbName, new BoonTuning
+            Add(Boon("TrophyHabrokBirb_bal", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.07f,
                 RunStaminaDrainModifier = -0.04f,
@@ -131,8 +128,7 @@ namespace TordaVio
                 NoiseModifier = -0.05f
             }));
 
-            const string crowName = "TrophyCrow_bal";
-            Add(B(crowName, new BoonTuning
+            Add(Boon("TrophyCrow_bal", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.05f,
                 NoiseModifier = -0.12f,
@@ -142,8 +138,7 @@ namespace TordaVio
                 RaiseSkillModifier = 0.1f
             }));
 
-            const string greywatcherName = "TrophyGreywatcher_bal";
-            Add(B(greywatcherName, new BoonTuning
+            Add(Boon("TrophyGreywatcher_bal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 StaminaRegenMultiplier = 1.04f,
@@ -152,8 +147,7 @@ namespace TordaVio
                 RaiseSkillModifier = 0.03f
             }));
 
-            const string soulingName = "TrophySouling_bal";
-            Add(B(soulingName, new BoonTuning
+            Add(Boon("TrophySouling_bal", new BoonTuning
             {
                 EitrRegenMultiplier = 1.12f,
                 NoiseModifier = -0.1f,
@@ -162,8 +156,7 @@ namespace TordaVio
                 SkillLevelModifier = 2f
             }));
 
-            const string collectorName = "TrophyCorpseCollector_bal";
-            Add(B(collectorName, new BoonTuning
+            Add(Boon("TrophyCorpseCollector_bal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.06f,
                 AddArmor = 4f,
@@ -171,8 +164,7 @@ namespace TordaVio
                 NoiseModifier = -0.04f
             }));
 
-            const string bjornName = "TrophyBjorn";
-            Add(B(bjornName, new BoonTuning
+            Add(Boon("TrophyBjorn", new BoonTuning
             {
                 HealthRegenMultiplier = 1.06f,
                 StaminaRegenMultiplier = 1.03f,
@@ -181,8 +173,7 @@ namespace TordaVio
                 NoiseModifier = -0.04f
             }));
 
-            const string bjornUndeadName = "TrophyBjornUndead";
-            Add(B(bjornUndeadName, new BoonTuning
+            Add(Boon("TrophyBjornUndead", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 StaminaRegenMultiplier = 1.03f,
@@ -195,8 +186,7 @@ namespace TordaVio
                 }
             }));
 
-            const string forsakenName = "TrophyForsaken_bal";
-            Add(B(forsakenName, new BoonTuning
+            Add(Boon("TrophyForsaken_bal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.04f,
                 EitrRegenMultiplier = 1.08f,
@@ -214,8 +204,7 @@ namespace TordaVio
                 }
             }));
 
-            const string goatName = "TrophyGoat_bal";
-            Add(B(goatName, new BoonTuning
+            Add(Boon("TrophyGoat_bal", new BoonTuning
             {
                 RunStaminaDrainModifier = -0.05f,
                 JumpStaminaUseModifier = -0.08f,
@@ -223,8 +212,7 @@ namespace TordaVio
                 FallDamageModifier = -0.1f
             }));
 
-            const string haugbuiName = "TrophyHaugbui_bal";
-            Add(B(haugbuiName, new BoonTuning
+            Add(Boon("TrophyHaugbui_bal", new BoonTuning
             {
                 AddArmor = 5f,
                 HealthRegenMultiplier = 1.04f,
@@ -232,8 +220,7 @@ namespace TordaVio
                 SkillLevelModifier = 3f
             }));
 
-            const string neckBruteName = "TrophyNeckBrute_bal";
-            Add(B(neckBruteName, new BoonTuning
+            Add(Boon("TrophyNeckBrute_bal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.07f,
                 StaminaRegenMultiplier = 1.03f,
@@ -242,8 +229,7 @@ namespace TordaVio
                 ModifyAttackSkill = Skills.SkillType.Unarmed
             }));
 
-            const string crabName = "TrophyObsidianCrab_bal";
-            Add(B(crabName, new BoonTuning
+            Add(Boon("TrophyObsidianCrab_bal", new BoonTuning
             {
                 AddArmor = 10f,
                 SpeedModifier = -0.01f,
@@ -252,8 +238,7 @@ namespace TordaVio
                 FallDamageModifier = -0.18f
             }));
 
-            const string spectreName = "TrophySpectre_bal";
-            Add(B(spectreName, new BoonTuning
+            Add(Boon("TrophySpectre_bal", new BoonTuning
             {
                 EitrRegenMultiplier = 1.1f,
                 NoiseModifier = -0.14f,
@@ -262,8 +247,7 @@ namespace TordaVio
                 SkillLevelModifier = 2f
             }));
 
-            const string drakeName = "TrophyStormdrake_bal";
-            Add(B(drakeName, new BoonTuning
+            Add(Boon("TrophyStormdrake_bal", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.06f,
                 RunStaminaDrainModifier = -0.05f,
@@ -279,8 +263,7 @@ namespace TordaVio
                 }
             }));
 
-            const string sharkName = "TrophyShark_bal";
-            Add(B(sharkName, new BoonTuning
+            Add(Boon("TrophyShark_bal", new BoonTuning
             {
                 SwimSpeedModifier = 0.15f,
                 SwimStaminaUseModifier = -0.14f,
@@ -289,8 +272,7 @@ namespace TordaVio
                 ModifyAttackSkill = Skills.SkillType.Spears
             }));
 
-            const string abominationName = "TrophyAbomination";
-            Add(B(abominationName, new BoonTuning
+            Add(Boon("TrophyAbomination", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 AddArmor = 4f,
@@ -298,8 +280,7 @@ namespace TordaVio
                 DamageModifier = 1.01f
             }));
 
-            const string blobName = "TrophyBlob";
-            Add(B(blobName, new BoonTuning
+            Add(Boon("TrophyBlob", new BoonTuning
             {
                 HealthRegenMultiplier = 1.04f,
                 DamageMods = new List<BoonDamageMod>
@@ -314,8 +295,7 @@ namespace TordaVio
                 SwimStaminaUseModifier = -0.05f
             }));
 
-            const string boarName = "TrophyBoar";
-            Add(B(boarName, new BoonTuning
+            Add(Boon("TrophyBoar", new BoonTuning
             {
                 HealthRegenMultiplier = 1.08f,
                 StaminaRegenMultiplier = 1.03f,
@@ -323,8 +303,7 @@ namespace TordaVio
                 ModifyAttackSkill = Skills.SkillType.Knives
             }));
 
-            const string bonemassName = "TrophyBonemass";
-            Add(B(bonemassName, new BoonTuning
+            Add(Boon("TrophyBonemass", new BoonTuning
             {
                 AddArmor = 7f,
                 HealthRegenMultiplier = 1.08f,
@@ -336,8 +315,7 @@ namespace TordaVio
                 }
             }));
 
-            const string cultistName = "TrophyCultist";
-            Add(B(cultistName, new BoonTuning
+            Add(Boon("TrophyCultist", new BoonTuning
             {
                 SpeedModifier = 0.03f,
                 AttackStaminaUseModifier = -0.1f,
@@ -351,8 +329,7 @@ namespace TordaVio
                 }
             }));
 
-            const string deathsquitoName = "TrophyDeathsquito";
-            Add(B(deathsquitoName, new BoonTuning
+            Add(Boon("TrophyDeathsquito", new BoonTuning
             {
                 SpeedModifier = 0.05f,
                 RunStaminaDrainModifier = -0.05f,
@@ -361,8 +338,7 @@ namespace TordaVio
                 StealthModifier = 0.1f
             }));
 
-            const string deerName = "TrophyDeer";
-            Add(B(deerName, new BoonTuning
+            Add(Boon("TrophyDeer", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.05f,
                 RunStaminaDrainModifier = -0.05f,
@@ -370,8 +346,7 @@ namespace TordaVio
                 FallDamageModifier = -0.1f
             }));
 
-            const string dragonQueenName = "TrophyDragonQueen";
-            Add(B(dragonQueenName, new BoonTuning
+            Add(Boon("TrophyDragonQueen", new BoonTuning
             {
                 EitrRegenMultiplier = 1.14f,
                 WindMovementModifier = 0.08f,
@@ -384,8 +359,7 @@ namespace TordaVio
                 SkillLevelModifier = 5f
             }));
 
-            const string draugrName = "TrophyDraugr";
-            Add(B(draugrName, new BoonTuning
+            Add(Boon("TrophyDraugr", new BoonTuning
             {
                 AddArmor = 3f,
                 HealthRegenMultiplier = 1.04f,
@@ -393,8 +367,7 @@ namespace TordaVio
                 SkillLevelModifier = 3f
             }));
 
-            const string draugrEliteName = "TrophyDraugrElite";
-            Add(B(draugrEliteName, new BoonTuning
+            Add(Boon("TrophyDraugrElite", new BoonTuning
             {
                 AddArmor = 4f,
                 HealthRegenMultiplier = 1.05f,
@@ -402,8 +375,7 @@ namespace TordaVio
                 SkillLevelModifier = 2f
             }));
 
-            const string dvergrName = "TrophyDvergr";
-            Add(B(dvergrName, new BoonTuning
+            Add(Boon("TrophyDvergr", new BoonTuning
             {
                 EitrRegenMultiplier = 1.12f,
                 SkillLevel = Skills.SkillType.ElementalMagic,
@@ -412,8 +384,7 @@ namespace TordaVio
                 SkillLevelModifier2 = 3f
             }));
 
-            const string eikthyrName = "TrophyEikthyr";
-            Add(B(eikthyrName, new BoonTuning
+            Add(Boon("TrophyEikthyr", new BoonTuning
             {
                 RunStaminaDrainModifier = -0.1f,
                 JumpStaminaUseModifier = -0.1f,
@@ -421,8 +392,7 @@ namespace TordaVio
                 WindRunStaminaModifier = -0.04f
             }));
 
-            const string fenringName = "TrophyFenring";
-            Add(B(fenringName, new BoonTuning
+            Add(Boon("TrophyFenring", new BoonTuning
             {
                 SpeedModifier = 0.03f,
                 JumpModifier = new Vector3(0f, 0.08f, 0.05f),
@@ -430,8 +400,7 @@ namespace TordaVio
                 SkillLevelModifier = 2f
             }));
 
-            const string frostTrollName = "TrophyFrostTroll";
-            Add(B(frostTrollName, new BoonTuning
+            Add(Boon("TrophyFrostTroll", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 AddArmor = 5f,
@@ -444,8 +413,7 @@ namespace TordaVio
                 SkillLevelModifier = 2f
             }));
 
-            const string gjallName = "TrophyGjall";
-            Add(B(gjallName, new BoonTuning
+            Add(Boon("TrophyGjall", new BoonTuning
             {
                 EitrRegenMultiplier = 1.1f,
                 WindMovementModifier = 0.06f,
@@ -457,8 +425,7 @@ namespace TordaVio
                 NoiseModifier = -0.05f
             }));
 
-            const string goblinName = "TrophyGoblin";
-            Add(B(goblinName, new BoonTuning
+            Add(Boon("TrophyGoblin", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.05f,
                 SpeedModifier = 0.01f,
@@ -466,8 +433,7 @@ namespace TordaVio
                 SkillLevelModifier = 3f
             }));
 
-            const string goblinBruteName = "TrophyGoblinBrute";
-            Add(B(goblinBruteName, new BoonTuning
+            Add(Boon("TrophyGoblinBrute", new BoonTuning
             {
                 HealthRegenMultiplier = 1.06f,
                 AddArmor = 4f,
@@ -475,8 +441,7 @@ namespace TordaVio
                 ModifyAttackSkill = Skills.SkillType.Clubs
             }));
 
-            const string goblinKingName = "TrophyGoblinKing";
-            Add(B(goblinKingName, new BoonTuning
+            Add(Boon("TrophyGoblinKing", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 StaminaRegenMultiplier = 1.05f,
@@ -486,8 +451,7 @@ namespace TordaVio
                 TimedBlockBonus = 0.08f
             }));
 
-            const string goblinShamanName = "TrophyGoblinShaman";
-            Add(B(goblinShamanName, new BoonTuning
+            Add(Boon("TrophyGoblinShaman", new BoonTuning
             {
                 EitrRegenMultiplier = 1.1f,
                 SkillLevel = Skills.SkillType.BloodMagic,
@@ -496,8 +460,7 @@ namespace TordaVio
                 SkillLevelModifier2 = 3f
             }));
 
-            const string greydwarfName = "TrophyGreydwarf";
-            Add(B(greydwarfName, new BoonTuning
+            Add(Boon("TrophyGreydwarf", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.04f,
                 NoiseModifier = -0.03f,
@@ -505,8 +468,7 @@ namespace TordaVio
                 RaiseSkillModifier = 0.1f
             }));
 
-            const string greydwarfBruteName = "TrophyGreydwarfBrute";
-            Add(B(greydwarfBruteName, new BoonTuning
+            Add(Boon("TrophyGreydwarfBrute", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 AddArmor = 3f,
@@ -514,16 +476,14 @@ namespace TordaVio
                 DamageModifier = 1.03f
             }));
 
-            const string greydwarfShamanName = "TrophyGreydwarfShaman";
-            Add(B(greydwarfShamanName, new BoonTuning
+            Add(Boon("TrophyGreydwarfShaman", new BoonTuning
             {
                 AddArmor = 1f,
                 EitrRegenMultiplier = 1.1f,
                 HealthRegenMultiplier = 1.05f
             }));
 
-            const string growthName = "TrophyGrowth";
-            Add(B(growthName, new BoonTuning
+            Add(Boon("TrophyGrowth", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 SwimSpeedModifier = -0.05f,
@@ -537,8 +497,7 @@ namespace TordaVio
                 }
             }));
 
-            const string hareName = "TrophyHare";
-            Add(B(hareName, new BoonTuning
+            Add(Boon("TrophyHare", new BoonTuning
             {
                 SpeedModifier = 0.04f,
                 RunStaminaDrainModifier = -0.1f,
@@ -546,8 +505,7 @@ namespace TordaVio
                 NoiseModifier = -0.1f
             }));
 
-            const string hatchlingName = "TrophyHatchling";
-            Add(B(hatchlingName, new BoonTuning
+            Add(Boon("TrophyHatchling", new BoonTuning
             {
                 FallDamageModifier = -0.2f,
                 JumpModifier = new Vector3(0f, 0.06f, 0.03f),
@@ -557,8 +515,7 @@ namespace TordaVio
                 }
             }));
 
-            const string leechName = "TrophyLeech";
-            Add(B(leechName, new BoonTuning
+            Add(Boon("TrophyLeech", new BoonTuning
             {
                 HealthRegenMultiplier = 1.04f,
                 SwimStaminaUseModifier = -0.1f,
@@ -567,8 +524,7 @@ namespace TordaVio
                 ModifyAttackSkill = Skills.SkillType.Knives
             }));
 
-            const string loxName = "TrophyLox";
-            Add(B(loxName, new BoonTuning
+            Add(Boon("TrophyLox", new BoonTuning
             {
                 HealthRegenMultiplier = 1.06f,
                 AddArmor = 4f,
@@ -576,8 +532,7 @@ namespace TordaVio
                 ModifyAttackSkill = Skills.SkillType.Clubs
             }));
 
-            const string neckName = "TrophyNeck";
-            Add(B(neckName, new BoonTuning
+            Add(Boon("TrophyNeck", new BoonTuning
             {
                 HealthRegenMultiplier = 1.03f,
                 StaminaRegenMultiplier = 1.03f,
@@ -586,8 +541,7 @@ namespace TordaVio
                 JumpStaminaUseModifier = -0.04f
             }));
 
-            const string seekerName = "TrophySeeker";
-            Add(B(seekerName, new BoonTuning
+            Add(Boon("TrophySeeker", new BoonTuning
             {
                 SpeedModifier = 0.02f,
                 AttackStaminaUseModifier = -0.04f,
@@ -595,8 +549,7 @@ namespace TordaVio
                 SkillLevelModifier = 3f
             }));
 
-            const string seekerBruteName = "TrophySeekerBrute";
-            Add(B(seekerBruteName, new BoonTuning
+            Add(Boon("TrophySeekerBrute", new BoonTuning
             {
                 AddArmor = 5f,
                 DamageModifier = 1.04f,
@@ -604,8 +557,7 @@ namespace TordaVio
                 StaggerModifier = -0.06f
             }));
 
-            const string seekerQueenName = "TrophySeekerQueen";
-            Add(B(seekerQueenName, new BoonTuning
+            Add(Boon("TrophySeekerQueen", new BoonTuning
             {
                 EitrRegenMultiplier = 1.15f,
                 HealthRegenMultiplier = 1.04f,
@@ -615,8 +567,7 @@ namespace TordaVio
                 SkillLevelModifier2 = 5f
             }));
 
-            const string serpentName = "TrophySerpent";
-            Add(B(serpentName, new BoonTuning
+            Add(Boon("TrophySerpent", new BoonTuning
             {
                 SwimSpeedModifier = 0.15f,
                 SwimStaminaUseModifier = -0.15f,
@@ -624,8 +575,7 @@ namespace TordaVio
                 SkillLevelModifier = 5f
             }));
 
-            const string stoneGolemName = "TrophySGolem";
-            Add(B(stoneGolemName, new BoonTuning
+            Add(Boon("TrophySGolem", new BoonTuning
             {
                 AddArmor = 10f,
                 SpeedModifier = -0.03f,
@@ -636,8 +586,7 @@ namespace TordaVio
                 }
             }));
 
-            const string skeletonName = "TrophySkeleton";
-            Add(B(skeletonName, new BoonTuning
+            Add(Boon("TrophySkeleton", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.03f,
                 AddArmor = 2f,
@@ -646,8 +595,7 @@ namespace TordaVio
                 SkillLevelModifier = 2f
             }));
 
-            const string skeletonPoisonName = "TrophySkeletonPoison";
-            Add(B(skeletonPoisonName, new BoonTuning
+            Add(Boon("TrophySkeletonPoison", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 NoiseModifier = -0.05f,
@@ -657,8 +605,7 @@ namespace TordaVio
                 }
             }));
 
-            const string surtlingName = "TrophySurtling";
-            Add(B(surtlingName, new BoonTuning
+            Add(Boon("TrophySurtling", new BoonTuning
             {
                 EitrRegenMultiplier = 1.1f,
                 SpeedModifier = 0.02f,
@@ -672,8 +619,7 @@ namespace TordaVio
                 }
             }));
 
-            const string elderName = "TrophyTheElder";
-            Add(B(elderName, new BoonTuning
+            Add(Boon("TrophyTheElder", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 RaiseSkill = Skills.SkillType.WoodCutting,
@@ -681,8 +627,7 @@ namespace TordaVio
                 AddArmor = 3f
             }));
 
-            const string tickName = "TrophyTick";
-            Add(B(tickName, new BoonTuning
+            Add(Boon("TrophyTick", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.04f,
                 SpeedModifier = 0.02f,
@@ -690,8 +635,7 @@ namespace TordaVio
                 NoiseModifier = -0.05f
             }));
 
-            const string ulvName = "TrophyUlv";
-            Add(B(ulvName, new BoonTuning
+            Add(Boon("TrophyUlv", new BoonTuning
             {
                 SpeedModifier = 0.03f,
                 AttackStaminaUseModifier = -0.06f,
@@ -700,8 +644,7 @@ namespace TordaVio
                 NoiseModifier = -0.04f
             }));
 
-            const string wolfName = "TrophyWolf";
-            Add(B(wolfName, new BoonTuning
+            Add(Boon("TrophyWolf", new BoonTuning
             {
                 SpeedModifier = 0.02f,
                 RunStaminaDrainModifier = -0.04f,
@@ -710,8 +653,7 @@ namespace TordaVio
                 NoiseModifier = -0.04f
             }));
 
-            const string wraithName = "TrophyWraith";
-            Add(B(wraithName, new BoonTuning
+            Add(Boon("TrophyWraith", new BoonTuning
             {
                 NoiseModifier = -0.15f,
                 StealthModifier = 0.06f,
@@ -722,8 +664,7 @@ namespace TordaVio
                 }
             }));
 
-            const string trollSkeletonName = "TrophyTrollSkeleton_bal";
-            Add(B(trollSkeletonName, new BoonTuning
+            Add(Boon("TrophyTrollSkeleton_bal", new BoonTuning
             {
                 AddArmor = 5f,
                 SkillLevel = Skills.SkillType.Clubs,
@@ -731,8 +672,7 @@ namespace TordaVio
                 FallDamageModifier = -0.1f
             }));
 
-            const string trollAshName = "TrophyTrollAshlands_bal";
-            Add(B(trollAshName, new BoonTuning
+            Add(Boon("TrophyTrollAshlands_bal", new BoonTuning
             {
                 AddArmor = 5f,
                 DamageMods = new List<BoonDamageMod>
@@ -743,8 +683,7 @@ namespace TordaVio
                 DamageModifier = 1.04f
             }));
 
-            const string stagName = "TrophyStag_bal";
-            Add(B(stagName, new BoonTuning
+            Add(Boon("TrophyStag_bal", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.05f,
                 SpeedModifier = 0.02f,
@@ -752,8 +691,7 @@ namespace TordaVio
                 FallDamageModifier = -0.08f
             }));
 
-            const string battleHogName = "TrophyBattleHog_bal";
-            Add(B(battleHogName, new BoonTuning
+            Add(Boon("TrophyBattleHog_bal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.07f,
                 DamageModifier = 1.03f,
@@ -761,8 +699,7 @@ namespace TordaVio
                 StaggerModifier = -0.04f
             }));
 
-            const string bearName = "TrophyBear_bal";
-            Add(B(bearName, new BoonTuning
+            Add(Boon("TrophyBear_bal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.08f,
                 AddArmor = 4f,
@@ -770,8 +707,7 @@ namespace TordaVio
                 SkillLevelModifier = 2f
             }));
 
-            const string forestTrollName = "TrophyForestTroll_bal";
-            Add(B(forestTrollName, new BoonTuning
+            Add(Boon("TrophyForestTroll_bal", new BoonTuning
             {
                 AddArmor = 4f,
                 RaiseSkill = Skills.SkillType.WoodCutting,
@@ -779,8 +715,7 @@ namespace TordaVio
                 FallDamageModifier = -0.1f
             }));
 
-            const string polarBearName = "TrophyPolarBear_bal";
-            Add(B(polarBearName, new BoonTuning
+            Add(Boon("TrophyPolarBear_bal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.06f,
                 DamageMods = new List<BoonDamageMod>
@@ -794,8 +729,7 @@ namespace TordaVio
                 SpeedModifier = 0.01f
             }));
 
-            const string leechPrimalName = "TrophyLeechPrimal_bal";
-            Add(B(leechPrimalName, new BoonTuning
+            Add(Boon("TrophyLeechPrimal_bal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 SwimSpeedModifier = 0.08f,
@@ -803,8 +737,7 @@ namespace TordaVio
                 EitrRegenMultiplier = 1.04f
             }));
 
-            const string stagGhostName = "TrophyStagGhost_bal";
-            Add(B(stagGhostName, new BoonTuning
+            Add(Boon("TrophyStagGhost_bal", new BoonTuning
             {
                 EitrRegenMultiplier = 1.1f,
                 NoiseModifier = -0.1f,
@@ -812,8 +745,7 @@ namespace TordaVio
                 FallDamageModifier = -0.08f
             }));
 
-            const string bonemawSerpentName = "TrophyBonemawSerpent";
-            Add(B(bonemawSerpentName, new BoonTuning
+            Add(Boon("TrophyBonemawSerpent", new BoonTuning
             {
                 SwimSpeedModifier = 0.14f,
                 SwimStaminaUseModifier = -0.15f,
@@ -821,8 +753,7 @@ namespace TordaVio
                 ModifyAttackSkill = Skills.SkillType.Spears
             }));
 
-            const string charredArcherName = "TrophyCharredArcher";
-            Add(B(charredArcherName, new BoonTuning
+            Add(Boon("TrophyCharredArcher", new BoonTuning
             {
                 SkillLevel = Skills.SkillType.Bows,
                 SkillLevelModifier = 5f,
@@ -830,8 +761,7 @@ namespace TordaVio
                 NoiseModifier = -0.04f
             }));
 
-            const string charredMageName = "TrophyCharredMage";
-            Add(B(charredMageName, new BoonTuning
+            Add(Boon("TrophyCharredMage", new BoonTuning
             {
                 EitrRegenMultiplier = 1.12f,
                 DamageMods = new List<BoonDamageMod>
@@ -846,8 +776,7 @@ namespace TordaVio
                 SkillLevelModifier = 5f
             }));
 
-            const string charredMeleeName = "TrophyCharredMelee";
-            Add(B(charredMeleeName, new BoonTuning
+            Add(Boon("TrophyCharredMelee", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 SkillLevel = Skills.SkillType.Swords,
@@ -855,8 +784,7 @@ namespace TordaVio
                 AttackStaminaUseModifier = -0.05f
             }));
 
-            const string cultistHildirName = "TrophyCultist_Hildir";
-            Add(B(cultistHildirName, new BoonTuning
+            Add(Boon("TrophyCultist_Hildir", new BoonTuning
             {
                 DamageMods = new List<BoonDamageMod>
                 {
@@ -867,8 +795,7 @@ namespace TordaVio
                 SkillLevelModifier = 3f
             }));
 
-            const string draugrFemName = "TrophyDraugrFem";
-            Add(B(draugrFemName, new BoonTuning
+            Add(Boon("TrophyDraugrFem", new BoonTuning
             {
                 HealthRegenMultiplier = 1.04f,
                 SkillLevel = Skills.SkillType.Bows,
@@ -876,8 +803,7 @@ namespace TordaVio
                 StealthModifier = 0.04f
             }));
 
-            const string faderName = "TrophyFader";
-            Add(B(faderName, new BoonTuning
+            Add(Boon("TrophyFader", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 EitrRegenMultiplier = 1.15f,
@@ -890,8 +816,7 @@ namespace TordaVio
                 SkillLevelModifier = 5f
             }));
 
-            const string fallenValkyrieName = "TrophyFallenValkyrie";
-            Add(B(fallenValkyrieName, new BoonTuning
+            Add(Boon("TrophyFallenValkyrie", new BoonTuning
             {
                 SpeedModifier = 0.02f,
                 FallDamageModifier = -0.16f,
@@ -900,8 +825,7 @@ namespace TordaVio
                 SkillLevelModifier = 2f
             }));
 
-            const string ghostName = "TrophyGhost";
-            Add(B(ghostName, new BoonTuning
+            Add(Boon("TrophyGhost", new BoonTuning
             {
                 NoiseModifier = -0.14f,
                 StealthModifier = 0.05f,
@@ -915,8 +839,7 @@ namespace TordaVio
 
             // Registered with the same tuning values as the goblin brute. Because the prefab name
             // differs, this still creates its own definition.
-            const string bruteBruteName = "TrophyGoblinBruteBrosBrute";
-            Add(B(bruteBruteName, new BoonTuning
+            Add(Boon("TrophyGoblinBruteBrosBrute", new BoonTuning
             {
                 HealthRegenMultiplier = 1.06f,
                 AddArmor = 4f,
@@ -924,8 +847,7 @@ namespace TordaVio
                 ModifyAttackSkill = Skills.SkillType.Clubs
             }));
 
-            const string bruteShamanName = "TrophyGoblinBruteBrosShaman";
-            Add(B(bruteShamanName, new BoonTuning
+            Add(Boon("TrophyGoblinBruteBrosShaman", new BoonTuning
             {
                 EitrRegenMultiplier = 1.1f,
                 SkillLevel = Skills.SkillType.BloodMagic,
@@ -933,8 +855,7 @@ namespace TordaVio
                 HealthRegenMultiplier = 1.03f
             }));
 
-            const string kvasturName = "TrophyKvastur";
-            Add(B(kvasturName, new BoonTuning
+            Add(Boon("TrophyKvastur", new BoonTuning
             {
                 TimedBlockBonus = 0.1f,
                 SkillLevel = Skills.SkillType.Swords,
@@ -942,8 +863,7 @@ namespace TordaVio
                 AddArmor = 3f
             }));
 
-            const string morgenName = "TrophyMorgen";
-            Add(B(morgenName, new BoonTuning
+            Add(Boon("TrophyMorgen", new BoonTuning
             {
                 HealthRegenMultiplier = 1.04f,
                 AddArmor = 6f,
@@ -956,8 +876,7 @@ namespace TordaVio
                 }
             }));
 
-            const string skeletonHildirName = "TrophySkeletonHildir";
-            Add(B(skeletonHildirName, new BoonTuning
+            Add(Boon("TrophySkeletonHildir", new BoonTuning
             {
                 AddArmor = 3f,
                 SkillLevel = Skills.SkillType.Bows,
@@ -965,8 +884,7 @@ namespace TordaVio
                 EitrRegenMultiplier = 1.04f
             }));
 
-            const string voltureName = "TrophyVolture";
-            Add(B(voltureName, new BoonTuning
+            Add(Boon("TrophyVolture", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.06f,
                 SpeedModifier = 0.02f,
@@ -979,8 +897,7 @@ namespace TordaVio
                 }
             }));
 
-            const string askvinName = "TrophyAsksvin";
-            Add(B(askvinName, new BoonTuning
+            Add(Boon("TrophyAsksvin", new BoonTuning
             {
                 HealthRegenMultiplier = 1.07f,
                 StaminaRegenMultiplier = 1.03f,
@@ -992,8 +909,7 @@ namespace TordaVio
                 ModifyAttackSkill = Skills.SkillType.Swords
             }));
 
-            const string barkaName = "TrophyBarka";
-            Add(B(barkaName, new BoonTuning
+            Add(Boon("TrophyBarka", new BoonTuning
             {
                 HealthRegenMultiplier = 1.06f,
                 AddArmor = 6f,
@@ -1006,8 +922,7 @@ namespace TordaVio
                 RaiseSkillModifier = 0.12f
             }));
 
-            const string frostBlobName = "TrophyBlob_Frost";
-            Add(B(frostBlobName, new BoonTuning
+            Add(Boon("TrophyBlob_Frost", new BoonTuning
             {
                 HealthRegenMultiplier = 1.03f,
                 EitrRegenMultiplier = 1.06f,
@@ -1021,8 +936,7 @@ namespace TordaVio
                 }
             }));
 
-            const string lavaBlobName = "TrophyBlob_Lava";
-            Add(B(lavaBlobName, new BoonTuning
+            Add(Boon("TrophyBlob_Lava", new BoonTuning
             {
                 HealthRegenMultiplier = 1.03f,
                 EitrRegenMultiplier = 1.06f,
@@ -1036,8 +950,7 @@ namespace TordaVio
                 }
             }));
 
-            const string morkhallaName = "TrophyBlob_Morkhalla";
-            Add(B(morkhallaName, new BoonTuning
+            Add(Boon("TrophyBlob_Morkhalla", new BoonTuning
             {
                 HealthRegenMultiplier = 1.04f,
                 EitrRegenMultiplier = 1.1f,
@@ -1050,8 +963,7 @@ namespace TordaVio
                 SkillLevelModifier = 3f
             }));
 
-            const string deerWhiteName = "TrophyDeerWhite";
-            Add(B(deerWhiteName, new BoonTuning
+            Add(Boon("TrophyDeerWhite", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.05f,
                 RunStaminaDrainModifier = -0.06f,
@@ -1061,8 +973,7 @@ namespace TordaVio
                 StealthModifier = 0.05f
             }));
 
-            const string elakingName = "TrophyElaking";
-            Add(B(elakingName, new BoonTuning
+            Add(Boon("TrophyElaking", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.05f,
                 SpeedModifier = 0.04f,
@@ -1076,8 +987,7 @@ namespace TordaVio
 
             // Both this name and the "_bal" forest troll are registered, so the two trophies get
             // separate boons and separate conversions.
-            const string forestTrollVanillaName = "TrophyForestTroll";
-            Add(B(forestTrollVanillaName, new BoonTuning
+            Add(Boon("TrophyForestTroll", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 AddArmor = 5f,
@@ -1088,8 +998,7 @@ namespace TordaVio
                 RaiseSkillModifier = 0.1f
             }));
 
-            const string jotunWarriorName = "TrophyJotunWarrior";
-            Add(B(jotunWarriorName, new BoonTuning
+            Add(Boon("TrophyJotunWarrior", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 AddArmor = 6f,
@@ -1103,8 +1012,7 @@ namespace TordaVio
                 }
             }));
 
-            const string jotunWitchName = "TrophyJotunWitch";
-            Add(B(jotunWitchName, new BoonTuning
+            Add(Boon("TrophyJotunWitch", new BoonTuning
             {
                 EitrRegenMultiplier = 1.14f,
                 NoiseModifier = -0.05f,
@@ -1119,8 +1027,7 @@ namespace TordaVio
                 }
             }));
 
-            const string moleName = "TrophyMole";
-            Add(B(moleName, new BoonTuning
+            Add(Boon("TrophyMole", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.04f,
                 AddMaxCarryWeight = 25f,
@@ -1130,8 +1037,7 @@ namespace TordaVio
                 SkillLevelModifier = 5f
             }));
 
-            const string mooseName = "TrophyMoose";
-            Add(B(mooseName, new BoonTuning
+            Add(Boon("TrophyMoose", new BoonTuning
             {
                 StaminaRegenMultiplier = 1.06f,
                 RunStaminaDrainModifier = -0.06f,
@@ -1141,8 +1047,7 @@ namespace TordaVio
                 SkillLevelModifier = 5f
             }));
 
-            const string sealName = "TrophySeal";
-            Add(B(sealName, new BoonTuning
+            Add(Boon("TrophySeal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.03f,
                 SwimSpeedModifier = 0.15f,
@@ -1155,8 +1060,7 @@ namespace TordaVio
                 }
             }));
 
-            const string writhanName = "TrophyWrithan";
-            Add(B(writhanName, new BoonTuning
+            Add(Boon("TrophyWrithan", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 TimedBlockBonus = 0.06f,
@@ -1169,8 +1073,7 @@ namespace TordaVio
                 }
             }));
 
-            const string ashlandsGolemName = "TrophyAshlandsGolem_bal";
-            Add(B(ashlandsGolemName, new BoonTuning
+            Add(Boon("TrophyAshlandsGolem_bal", new BoonTuning
             {
                 AddArmor = 10f,
                 SpeedModifier = -0.02f,
@@ -1182,8 +1085,7 @@ namespace TordaVio
                 }
             }));
 
-            const string bruteTrollName = "TrophyBruteTroll_bal";
-            Add(B(bruteTrollName, new BoonTuning
+            Add(Boon("TrophyBruteTroll_bal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 AddArmor = 6f,
@@ -1194,8 +1096,7 @@ namespace TordaVio
                 SkillLevelModifier = 4f
             }));
 
-            const string elderDrakeName = "TrophyElderDrake_bal";
-            Add(B(elderDrakeName, new BoonTuning
+            Add(Boon("TrophyElderDrake_bal", new BoonTuning
             {
                 EitrRegenMultiplier = 1.1f,
                 WindMovementModifier = 0.06f,
@@ -1208,8 +1109,7 @@ namespace TordaVio
                 SkillLevelModifier = 3f
             }));
 
-            const string golemingName = "TrophyGoleming_bal";
-            Add(B(golemingName, new BoonTuning
+            Add(Boon("TrophyGoleming_bal", new BoonTuning
             {
                 AddArmor = 7f,
                 SpeedModifier = -0.01f,
@@ -1222,8 +1122,7 @@ namespace TordaVio
                 SkillLevelModifier = 3f
             }));
 
-            const string icewolfName = "TrophyWolfUndead_bal";
-            Add(B(icewolfName, new BoonTuning
+            Add(Boon("TrophyWolfUndead_bal", new BoonTuning
             {
                 HealthRegenMultiplier = 1.05f,
                 SpeedModifier = 0.03f,
@@ -1241,7 +1140,7 @@ namespace TordaVio
         /// Short factory that keeps each registration to a name plus its tuning. The shared
         /// duration is set in one place here.
         /// </summary>
-        private static BoonDefinition B(string trophyPrefabName, BoonTuning tuning)
+        private static BoonDefinition Boon(string trophyPrefabName, BoonTuning tuning)
         {
             // Every boon gets the same fixed duration of 1800, which is 30 minutes if the unit is
             // seconds. Only the tuning differs from one trophy to another.
