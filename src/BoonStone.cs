@@ -346,7 +346,7 @@ namespace TordaVio
 
         private void EnsureRuntimeConversions()
         {
-            // Prefefined
+            // Predefined
             if (m_conversion != null && m_conversion.Count > 0)
             {
                 bool valid = false;
